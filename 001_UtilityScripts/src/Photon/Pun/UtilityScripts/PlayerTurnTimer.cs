@@ -1,0 +1,88 @@
+using UnityEngine;
+using ExitGames.Client.Photon;
+
+
+namespace Photon.Pun.UtilityScripts
+{
+    public class PlayerTurnTimer : MonoBehaviourPunCallbacks
+    {
+        public const string CountdownStartTime = "StartPlayerTime";      // the name of our start time for the event
+
+        [Header("Countdown time in seconds")]
+        private float Countdown = 120f;
+
+        // this is mostly for convenience: you can consider those values as "in seconds"
+        private readonly float countdownValue = 120f;
+
+        private bool isTimerRunning = false;
+        private float startTime;
+        public static System.Action<float, float> OnUpdatePlayerTimer = null;
+
+        public delegate void TimeOut();
+        public static event TimeOut OnTimeOut;
+        public void Awake()
+        {
+
+        }
+
+        public void Update()
+        {
+            if (!isTimerRunning)
+            {
+                return;
+            }
+
+            float countdown = (float)PhotonNetwork.Time - this.startTime;
+            float remain = this.Countdown - countdown;
+            if (remain > 0)
+            {
+                // update you local representation here
+                OnUpdatePlayerTimer.Invoke(remain, this.Countdown);
+            }
+            else
+            {
+                this.isTimerRunning = false;
+                if (OnTimeOut != null)
+                {
+                    OnTimeOut.Invoke();
+                }
+            }
+        }
+
+        public override void OnRoomPropertiesUpdate(Hashtable propertiesThatChanged)
+        {
+            object startTimeFromProps;
+            if (propertiesThatChanged.TryGetValue(CountdownStartTime, out startTimeFromProps))
+            {
+                this.isTimerRunning = true;
+                this.Countdown = this.countdownValue;
+                this.startTime = float.Parse(startTimeFromProps.ToString());
+            }
+
+            // if there is a prop "isTimerOn" and it's false, we stop this timer
+            object isTimerOn;
+            if (propertiesThatChanged.TryGetValue("isTimerOn", out isTimerOn))
+            {
+                if (int.Parse(isTimerOn.ToString()) == 0)
+                {
+                    this.isTimerRunning = false;
+                }
+            }
+            object isPlayerMove;
+            if (propertiesThatChanged.TryGetValue("isPlayerMovingOnBoard", out isPlayerMove))
+            {
+                if (int.Parse(isPlayerMove.ToString()) == 1)
+                {
+                    this.isTimerRunning = false;
+                }
+            }
+            if (propertiesThatChanged.TryGetValue("isGameOn", out isTimerOn))
+            {
+                if (int.Parse(isTimerOn.ToString()) == 0)
+                {
+                    this.isTimerRunning = false;
+                }
+            }
+        }
+    }
+}
