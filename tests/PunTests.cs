@@ -52,6 +52,7 @@ public class PunTests : IDisposable
         Assert.Equal(new[] { 0.0, 1.0 }, segments.Select(s => s.Timestamp));
         Assert.Equal(new[] { ("Ship", 10, 4), ("Crate", 3, 0) }, segments[0].DataObjects.Select(d => (d.Identifier, d.BytesRPC, d.BytesSerialization)));
         Assert.Equal(new[] { ("Crate", 0, 6) }, segments[1].DataObjects.Select(d => (d.Identifier, d.BytesRPC, d.BytesSerialization)));
+        Assert.Equal(new[] { (13, 4), (0, 6) }, segments.Select(s => (s.BytesRPC, s.BytesSerialization)));
 
         GameObjectTypeDataTracker.EndTracking();
         GameObjectTypeDataTracker.ReportRPC(ship, 50);

@@ -46,6 +46,7 @@ public class GameObjectDataSegment
 
         var o = GetDataObject(identifier);
         o.BytesRPC += bytes;
+        BytesRPC += bytes;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -57,6 +58,7 @@ public class GameObjectDataSegment
         }
         var o = GetDataObject(identifier);
         o.BytesSerialization += bytes;
+        BytesSerialization += bytes;
     }
 
 }
