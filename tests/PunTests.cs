@@ -53,6 +53,8 @@ public class PunTests : IDisposable
         Assert.Equal(new[] { ("Ship", 10, 4), ("Crate", 3, 0) }, segments[0].DataObjects.Select(d => (d.Identifier, d.BytesRPC, d.BytesSerialization)));
         Assert.Equal(new[] { ("Crate", 0, 6) }, segments[1].DataObjects.Select(d => (d.Identifier, d.BytesRPC, d.BytesSerialization)));
         Assert.Equal(new[] { (13, 4), (0, 6) }, segments.Select(s => (s.BytesRPC, s.BytesSerialization)));
+        GameObjectTypeDataTracker.Tick(2);
+        Assert.Equal(new[] { 0.0, 1.0, 2.0 }, Written().Select(s => s.Timestamp));
 
         GameObjectTypeDataTracker.EndTracking();
         GameObjectTypeDataTracker.ReportRPC(ship, 50);

@@ -129,13 +129,14 @@ public static class GameObjectTypeDataTracker
     public static void WriteToFile(string path)
     {
 #if UNITY_EDITOR
+        var segments = new List<GameObjectDataSegment>(storedSegments);
         if(currentSegment != null)
         {
-            storedSegments.Add(currentSegment);
+            segments.Add(currentSegment);
         }
 
        
-        var data = JsonConvert.SerializeObject(storedSegments, Formatting.Indented);
+        var data = JsonConvert.SerializeObject(segments, Formatting.Indented);
         System.IO.File.WriteAllText(path, data);
 #endif
     }
