@@ -7,7 +7,7 @@ using Photon.Realtime;
 using UnityEngine;
 using Xunit;
 
-public class PartTests : IDisposable
+public class GameScriptsTests : IDisposable
 {
     readonly Player local = new Player { NickName = "Ann", ActorNumber = 7 };
 
