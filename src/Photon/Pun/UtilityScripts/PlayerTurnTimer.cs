@@ -32,8 +32,8 @@ namespace Photon.Pun.UtilityScripts
                 return;
             }
 
-            float countdown = (float)PhotonNetwork.Time - this.startTime;
-            float remain = this.Countdown - countdown;
+            float elapsed = (float)PhotonNetwork.Time - this.startTime;
+            float remain = this.Countdown - elapsed;
             if (remain > 0)
             {
                 // update you local representation here
@@ -76,9 +76,10 @@ namespace Photon.Pun.UtilityScripts
                     this.isTimerRunning = false;
                 }
             }
-            if (propertiesThatChanged.TryGetValue("isGameOn", out isTimerOn))
+            object isGameOn;
+            if (propertiesThatChanged.TryGetValue("isGameOn", out isGameOn))
             {
-                if (int.Parse(isTimerOn.ToString()) == 0)
+                if (int.Parse(isGameOn.ToString()) == 0)
                 {
                     this.isTimerRunning = false;
                 }

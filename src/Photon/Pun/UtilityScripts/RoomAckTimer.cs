@@ -33,8 +33,8 @@ namespace Photon.Pun.UtilityScripts
                 return;
             }
 
-            float countdown = (float)PhotonNetwork.Time - this.startTime;
-            float remain = this.Countdown - countdown;
+            float elapsed = (float)PhotonNetwork.Time - this.startTime;
+            float remain = this.Countdown - elapsed;
             if (remain > 0)
             {
                 // update you local representation here
